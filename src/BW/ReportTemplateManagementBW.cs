@@ -28,7 +28,7 @@ namespace Encore.ReportTemplateManagement.BW
                 TemplateManagementBC.SaveTemplate(template);
                 return true;
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 Log.LogError("Error occured while saving template", e, GetType());
                 return false;
@@ -42,7 +42,7 @@ namespace Encore.ReportTemplateManagement.BW
                 TemplateManagementBC.DeleteTemplate(template);
                 return true;
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 Log.LogError("Error occured while marking template deleted", e, GetType());
                 return false;

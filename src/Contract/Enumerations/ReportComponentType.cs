@@ -1,0 +1,10 @@
+namespace Encore.ReportTemplateManagement.Contract.Enumerations
+{
+    public enum ReportComponentType
+    {
+        Summary,
+        Daily,
+        Internal,
+        Details
+    }
+}

@@ -1,0 +1,9 @@
+namespace Encore.ReportTemplateManagement.Contract.Enumerations
+{
+    public enum TemplateAccess
+    {
+        Read,
+        Clone,
+        Write
+    }
+}

@@ -1,0 +1,8 @@
+namespace Encore.DataContainers
+{
+    public enum EncoreRoleType
+    {
+        CompanyManager,
+        OfficeManager
+    }
+}
