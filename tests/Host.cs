@@ -18,6 +18,8 @@ namespace Encore.ReportTemplateManagement.Tests
     /// </summary>
     static class Host
     {
+        public static readonly (ReportElement, ReportComponentType, ReportSectionType) Leak = (ReportElement.Leak, ReportComponentType.Summary, ReportSectionType.Detail);
+
         public static ReportTemplateManagementBW SignIn(int userId, int officeId, int companyId, params EncoreRoleType[] roles)
         {
             Thread.CurrentPrincipal = new EncorePrincipal(new EncoreIdentity(userId, officeId, companyId, "user " + userId), roles);

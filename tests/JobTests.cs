@@ -16,7 +16,6 @@ namespace Encore.ReportTemplateManagement.Tests
         static readonly TemplateAccess[] ReadClone = { TemplateAccess.Read, TemplateAccess.Clone };
         static readonly TemplateAccess[] ReadCloneWrite = { TemplateAccess.Read, TemplateAccess.Clone, TemplateAccess.Write };
         static readonly (ReportElement, ReportComponentType, ReportSectionType) Header = (ReportElement.Header, ReportComponentType.Internal, ReportSectionType.Header);
-        static readonly (ReportElement, ReportComponentType, ReportSectionType) Leak = (ReportElement.Leak, ReportComponentType.Summary, ReportSectionType.Detail);
 
         [Fact]
         public void CurrentUserTemplates_AreSystemAndOwnWithPermissions()

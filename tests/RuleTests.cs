@@ -15,7 +15,6 @@ namespace Encore.ReportTemplateManagement.Tests
     public class RuleTests
     {
         const TemplateAccess R = TemplateAccess.Read, C = TemplateAccess.Clone, W = TemplateAccess.Write;
-        static readonly (ReportElement, ReportComponentType, ReportSectionType) Leak = (ReportElement.Leak, ReportComponentType.Summary, ReportSectionType.Detail);
 
         [Fact]
         public void Permissions_FollowTypeCompanyOfficeAndRole()

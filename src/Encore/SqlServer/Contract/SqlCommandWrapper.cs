@@ -8,7 +8,8 @@ namespace Encore.SqlServer.Contract
 {
     /// <summary>
     /// A stored procedure call on MariaDB, which stands in for SQL Server. Parameters are matched to
-    /// the procedure's by name; a Structured DataTable goes as JSON text of its rows.
+    /// the procedure's by name and take its types, so the SqlDbType only marks a Structured
+    /// DataTable, which goes as JSON text of its rows.
     /// </summary>
     public class SqlCommandWrapper : ISqlCommandWrapper
     {

@@ -29,7 +29,6 @@ namespace Encore.SqlServer.Contract
         public IDataReader GetDataReader(ISqlCommandWrapper command)
         {
             MySqlCommand mySqlCommand = ((SqlCommandWrapper)command).Command;
-            Disconnect();
             _connection = Connect(mySqlCommand);
             return mySqlCommand.ExecuteReader();
         }
