@@ -57,19 +57,26 @@ namespace Encore.ReportTemplateManagement.Tests
         [Fact]
         public void TemplateByID_HasItsRowAndMyPermissions()
         {
-            var template = SignIn(31, 310, 3100).GetTemplateByID(3);
+            ReportTemplateDC theirs = Template("theirs", ReportTemplateType.User, Leak);
+            Assert.True(SignIn(32, 310, 3100).SaveTemplate(theirs));
+            var bw = SignIn(31, 310, 3100);
+            var template = bw.GetTemplateByID(3);
 
             Assert.Equal(3, template.TemplateID);
             Assert.Equal("Thérapie – aperçu", template.TemplateName);
             Assert.Equal(ReportTemplateType.System, template.TemplateType);
             Assert.False(template.Deleted);
             Assert.Equal(ReadClone, template.Permissions);
+            Assert.Null(bw.GetTemplateByID(theirs.TemplateID.Value));
         }
 
         [Fact]
         public void TemplateComponents_AreReadInStoredOrder()
         {
-            var components = SignIn(41, 410, 4100).GetTemplateComponents(1);
+            ReportTemplateDC theirs = Template("theirs", ReportTemplateType.User, Leak);
+            Assert.True(SignIn(42, 410, 4100).SaveTemplate(theirs));
+            var bw = SignIn(41, 410, 4100);
+            var components = bw.GetTemplateComponents(1);
 
             Assert.Equal(new[] { ReportElement.Header, ReportElement.ComplianceSummary, ReportElement.HoursOfUse, ReportElement.PatternsOfUse, ReportElement.GenericReportFooter },
                 components.Select(c => c.Component));
@@ -80,6 +87,7 @@ namespace Encore.ReportTemplateManagement.Tests
             Assert.Equal(new[] { 1, 2, 3, 4, 5 }, components.Select(c => c.Order));
             Assert.Equal(new[] { false, true, true, true, false }, components.Select(c => c.DateSupported));
             Assert.Equal("ComplianceSummary", components[1].TranslatedComponentName);
+            Assert.Empty(bw.GetTemplateComponents(theirs.TemplateID.Value));
         }
 
         [Fact]
@@ -98,6 +106,8 @@ namespace Encore.ReportTemplateManagement.Tests
         {
             var bw = SignIn(61, 610, 6100);
             ReportTemplateDC template = Template("Mon modèle ✓", ReportTemplateType.User, Header, Leak);
+            // Cloned from a colleague's company template, it still carries that template's creator and office.
+            template.CreatedBy = 60; template.OfficeID = 600;
 
             Assert.True(bw.SaveTemplate(template));
 
@@ -119,6 +129,8 @@ namespace Encore.ReportTemplateManagement.Tests
             change.TemplateID = template.TemplateID;
 
             Assert.True(bw.SaveTemplate(change));
+            change.TemplateType = ReportTemplateType.Company;
+            Assert.False(bw.SaveTemplate(change));
 
             ReportTemplateDC stored = bw.GetTemplateByID(template.TemplateID.Value);
             Assert.Equal(("after", ReportTemplateType.Office), (stored.TemplateName, stored.TemplateType));

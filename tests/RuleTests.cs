@@ -28,7 +28,8 @@ namespace Encore.ReportTemplateManagement.Tests
 
             void Expect(ReportTemplateDC template, params TemplateAccess[] expected)
             {
-                Assert.Equal(expected, new ReportTemplateManagementBW().GetTemplateByID(template.TemplateID.Value).Permissions.OrderBy(a => a));
+                ReportTemplateDC read = new ReportTemplateManagementBW().GetTemplateByID(template.TemplateID.Value);
+                Assert.Equal(expected, read == null ? new TemplateAccess[0] : read.Permissions.OrderBy(a => a));
             }
 
             SignIn(203, 2010, 20100);
@@ -64,7 +65,7 @@ namespace Encore.ReportTemplateManagement.Tests
             Assert.False(other.DeleteTemplate(mine));
             Assert.False(other.DeleteTemplate(Template("unsaved", ReportTemplateType.User)));
 
-            ReportTemplateDC stored = other.GetTemplateByID(mine.TemplateID.Value);
+            ReportTemplateDC stored = SignIn(301, 3010, 30100).GetTemplateByID(mine.TemplateID.Value);
             Assert.Equal(("mine", false), (stored.TemplateName, stored.Deleted));
         }
 

@@ -63,19 +63,20 @@ namespace Encore.ReportTemplateManagement.BC
         {
             var principal = (EncorePrincipal)System.Threading.Thread.CurrentPrincipal;
             ReportTemplateDC template = TemplateManagementDA.GetTemplateByID(templateId);
+            if (template == null) return null;
             LoadPermissions(template, principal);
-            return template;
+            return template.Permissions.Contains(Contract.Enumerations.TemplateAccess.Read) ? template : null;
         }
         public void SaveTemplate(ReportTemplateDC template)
         {
             var principal = (EncorePrincipal)System.Threading.Thread.CurrentPrincipal;
-            if(!(template.CreatedBy>0)) template.CreatedBy = principal.EncoreIdentity.UserId;
-            if (!(template.CompanyID > 0)) template.CompanyID = principal.EncoreIdentity.CompanyId;
-            if (!(template.OfficeID > 0)) template.OfficeID = principal.EncoreIdentity.OfficeId;
+            template.CreatedBy = principal.EncoreIdentity.UserId;
+            template.CompanyID = principal.EncoreIdentity.CompanyId;
+            template.OfficeID = principal.EncoreIdentity.OfficeId;
 
             if (template.TemplateID != null)
             {
-                if (HasStoredWriteAccess(template.TemplateID.Value, principal))
+                if (HasStoredWriteAccess(template.TemplateID.Value, principal) && GetUserTemplateTypesAccess().Contains(template.TemplateType))
                 {
                     TemplateManagementDA.UpdateTemplate(template);
                 }
@@ -90,7 +91,10 @@ namespace Encore.ReportTemplateManagement.BC
                     || (template.TemplateType == ReportTemplateType.Office && principal.IsInRole(EncoreRoleType.OfficeManager))
                     || (template.TemplateType == ReportTemplateType.User))
                 {
-                    TemplateManagementDA.InsertTemplate(template);
+                    if (!TemplateManagementDA.InsertTemplate(template))
+                    {
+                        throw new Exception.EncoreNetException("Could not insert template : " + template.TemplateName);
+                    }
                 }
                 else
                 {
@@ -130,6 +134,7 @@ namespace Encore.ReportTemplateManagement.BC
 
         public IList<ReportComponentDC> GetTemplateComponents(int templateId)
         {
+            if (GetTemplateByID(templateId) == null) return new List<ReportComponentDC>();
             List<ReportComponentDC> components = TemplateManagementDA.GetTemplateComponents(templateId).ToList();
             if (!UserHasAccessToDetails())
             {
