@@ -47,7 +47,6 @@ namespace Encore.ReportTemplateManagement.BC
         public IList<ReportTemplateDC> GetTemplatesAccessibleToEntireCompany()
         {
             var principal = (EncorePrincipal)System.Threading.Thread.CurrentPrincipal;
-            var encoreIdentity = (EncoreIdentity)principal.Identity;
             List<ReportTemplateDC> templates = (List<ReportTemplateDC>)GetCurrentUserTemplates();
             templates.RemoveAll(x => x.TemplateType == ReportTemplateType.Office || x.TemplateType == ReportTemplateType.User);
 
