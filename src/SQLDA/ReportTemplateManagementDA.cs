@@ -141,56 +141,56 @@ namespace Encore.ReportTemplateManagement.SQLDA
     }
 
     /// <summary>
-    /// Maps Contract Section Report to DBSectionReport
+    /// Maps the contract component type to the DB component type
     /// </summary>
-    private static ReportDBComponentType? MapContractSectiontoDBSection( ReportComponentType contractSection )
+    private static ReportDBComponentType? MapContractComponentTypeToDBComponentType( ReportComponentType contractComponentType )
     {
-      ReportDBComponentType? dbSection = null;
+      ReportDBComponentType? dbComponentType = null;
 
-      switch ( contractSection )
+      switch ( contractComponentType )
       {
         case ReportComponentType.Summary:
-          dbSection = ReportDBComponentType.Summary;
+          dbComponentType = ReportDBComponentType.Summary;
           break;
         case ReportComponentType.Daily:
-          dbSection = ReportDBComponentType.Daily;
+          dbComponentType = ReportDBComponentType.Daily;
           break;
         case ReportComponentType.Internal:
-          dbSection = ReportDBComponentType.Internal;
+          dbComponentType = ReportDBComponentType.Internal;
           break;
       }
 
-      return dbSection;
+      return dbComponentType;
     }
     /// <summary>
-    /// Reverse of MapContractSectiontoDBSection. Returns null for database values outside Summary,
-    /// Daily and Internal.
+    /// Reverse of MapContractComponentTypeToDBComponentType. Returns null for database values outside
+    /// Summary, Daily and Internal.
     /// </summary>
-    private static ReportComponentType? MapDBComponentToContractSection( ReportDBComponentType dbSection )
+    private static ReportComponentType? MapDBComponentTypeToContractComponentType( ReportDBComponentType dbComponentType )
     {
-      ReportComponentType? contractSection = null;
+      ReportComponentType? contractComponentType = null;
 
-      switch ( dbSection )
+      switch ( dbComponentType )
       {
         case ReportDBComponentType.Summary:
-          contractSection = ReportComponentType.Summary;
+          contractComponentType = ReportComponentType.Summary;
           break;
         case ReportDBComponentType.Daily:
-          contractSection = ReportComponentType.Daily;
+          contractComponentType = ReportComponentType.Daily;
           break;
         case ReportDBComponentType.Internal:
-          contractSection = ReportComponentType.Internal;
+          contractComponentType = ReportComponentType.Internal;
           break;
       }
 
-      return contractSection;
+      return contractComponentType;
     }
 
 
     /// <summary>
     /// Maps the Report section to DB Section
     /// </summary>
-    private static ReportDBSectionType? MapReportSectiontoDBSection( ReportSectionType contractSection )
+    private static ReportDBSectionType? MapReportSectionToDBSection( ReportSectionType contractSection )
     {
       ReportDBSectionType? dbSection = null;
 
@@ -210,7 +210,7 @@ namespace Encore.ReportTemplateManagement.SQLDA
       return dbSection;
     }
     /// <summary>
-    /// Reverse of MapReportSectiontoDBSection. Returns null for database values outside Header,
+    /// Reverse of MapReportSectionToDBSection. Returns null for database values outside Header,
     /// Detail and Footer.
     /// </summary>
     private static ReportSectionType? MapDBSectionToReportSection( ReportDBSectionType dbSection )
@@ -236,7 +236,7 @@ namespace Encore.ReportTemplateManagement.SQLDA
     /// <summary>
     /// Maps the report elements in the two ReportElement enums
     /// </summary>
-    private static ReportDBElement? MapContractElemetToDBElement( ReportElement contractElement, ReportComponentType componentType )
+    private static ReportDBElement? MapContractElementToDBElement( ReportElement contractElement, ReportComponentType componentType )
     {
       ReportDBElement? dbElement = null;
 
@@ -424,7 +424,7 @@ namespace Encore.ReportTemplateManagement.SQLDA
         case ReportDBElement.Histogram:
         // The Summary and Detail database variants both map back to one contract element. The
         // Summary or Daily distinction survives only through the component's Type, which
-        // GetTemplateComponents reads from ReportComponentTypeID. MapContractElemetToDBElement
+        // GetTemplateComponents reads from ReportComponentTypeID. MapContractElementToDBElement
         // uses that Type to pick the variant again when saving.
         case ReportDBElement.DetailHistogram:
             contractElement = ReportElement.Histogram;
@@ -611,7 +611,7 @@ namespace Encore.ReportTemplateManagement.SQLDA
         // pressure graph, leak, patient breaths, peak flow, tidal volume and page break each have
         // separate Summary and Daily database values. Any other component type gets no value for
         // these elements, so the next check throws.
-        ReportDBElement? dbComponent = MapContractElemetToDBElement( component.Component, component.Type );
+        ReportDBElement? dbComponent = MapContractElementToDBElement( component.Component, component.Type );
 
         if ( dbComponent.HasValue )
         {
@@ -623,7 +623,7 @@ namespace Encore.ReportTemplateManagement.SQLDA
           throw new System.Exception( "Unable to map contract report template elememt to database report template element." );
         }
 
-        ReportDBSectionType? dbSection = MapReportSectiontoDBSection( component.SectionType );
+        ReportDBSectionType? dbSection = MapReportSectionToDBSection( component.SectionType );
         if ( dbSection.HasValue )
         {
           row["ReportSectionTypeID"] = (int)dbSection.Value;
@@ -786,7 +786,7 @@ namespace Encore.ReportTemplateManagement.SQLDA
               // ReportComponentTypeID holds the Summary, Daily or Internal type. Any other value
               // makes the mapping return null and the call throw.
               ReportDBComponentType dbType = (ReportDBComponentType)Utility.GetSafeInt( reader["ReportComponentTypeID"] );
-              ReportComponentType? typeMapped = MapDBComponentToContractSection( dbType );
+              ReportComponentType? typeMapped = MapDBComponentTypeToContractComponentType( dbType );
               if ( typeMapped.HasValue )
               {
                 component.Type = typeMapped.Value;
@@ -871,7 +871,7 @@ namespace Encore.ReportTemplateManagement.SQLDA
               component.Order = order++;
 
               ReportDBComponentType dbType = (ReportDBComponentType)Utility.GetSafeInt( reader["ReportComponentTypeID"] );
-              ReportComponentType? typeMapped = MapDBComponentToContractSection( dbType );
+              ReportComponentType? typeMapped = MapDBComponentTypeToContractComponentType( dbType );
               if ( typeMapped.HasValue )
               {
                 component.Type = typeMapped.Value;
